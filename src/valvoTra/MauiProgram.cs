@@ -1,0 +1,47 @@
+using valvoTra.Managers;
+using valvoTra.Services;
+using valvoTra.Platforms.Windows;
+using MudBlazor.Services;
+using valvoTra.Shared;
+using BlazorApplicationInsights;
+using Microsoft.Maui.LifecycleEvents;
+
+namespace valvoTra
+{
+	public static class MauiProgram
+	{
+		public static MauiApp CreateMauiApp()
+        {
+            var builder = MauiApp.CreateBuilder();
+            builder
+                .UseMauiApp<App>()
+                .ConfigureFonts(fonts =>
+                {
+                    fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
+                })
+                .ConfigureLifecycleEvents(lifecycle =>
+                {
+                    lifecycle.AddWindows(windows =>
+                    {
+                        windows.OnWindowCreated((window) =>
+                        {
+                            // Opt out of default titlebar extension
+                            window.ExtendsContentIntoTitleBar = false;
+                        });
+
+                    });
+                });
+
+            builder.Services.AddMauiBlazorWebView();
+            builder.Services.AddSingleton<AADAuthenticationManager>();
+            builder.Services.AddSingleton<HttpClient>();
+            builder.Services.AddSingleton<HTTPClientService>();
+            builder.Services.AddSingleton<SSHManager>();
+            builder.Services.AddSingleton<ARMService>();
+            builder.Services.AddMudServices();
+            builder.Services.AddBlazorApplicationInsights();
+            builder.Services.AddSingleton<ITrayService, TrayService>();
+            return builder.Build();
+        }
+	}
+}
