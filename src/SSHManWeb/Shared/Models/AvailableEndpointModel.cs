@@ -6,7 +6,7 @@ namespace SSHManWeb.Shared.Models
     /// <summary>
     /// This is a module representing a module that user has access to with the given AAD group membership.
     /// </summary>
-    public class AvailableEndpointModel
+    public class AvailableEndpointModel : IEquatable<AvailableEndpointModel>
     {
         public AvailableEndpointModel()
         {
@@ -38,9 +38,9 @@ namespace SSHManWeb.Shared.Models
         {
             LinuxPrincipal = accessReq.LinuxPrincipal;
             Sudo = accessReq.Sudo;
-            // Approver must be non-null here, or Equals throws. The literal matches
-            // AppConstants.AUTOAPPROVED.
-            AutoApproved = accessReq.Approver.Equals("AutoApproved");
+            // A request still waiting for approval has no Approver and counts as not
+            // auto-approved. The literal matches AppConstants.AUTOAPPROVED.
+            AutoApproved = "AutoApproved".Equals(accessReq.Approver);
             // The maximum is the previously requested length, so a repeat request cannot be longer
             // than the original.
             MaxHours = accessReq.HoursRequested;
