@@ -5,11 +5,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
-using Windows.Security.Authentication.Web;
-using WinRT.Interop;
 using valvoTra;
-using valvoTra.Shared.Models;
-using valvoTra.Shared.Services;
+using velvevexShared.Models;
+using velvevexShared.Services;
 using MudBlazor;
 using SSHManWeb.Shared.Models;
 
@@ -130,12 +128,12 @@ namespace valvoTra.Components
 
         private void BuildHeader(RenderTreeBuilder builder, bool manual)
         {
-            // The select-all checkbox has no bound Checked value. It only forwards clicks to the
+            // The select-all checkbox has no bound Value. It only forwards clicks to the
             // handler for its own group.
             AddCell<MudTh>(builder, 0, null, "text-align:center;", cell =>
             {
                 cell.OpenComponent<MudCheckBox<bool>>(0);
-                cell.AddAttribute(1, "CheckedChanged", EventCallback.Factory.Create<bool>(this, manual
+                cell.AddAttribute(1, "ValueChanged", EventCallback.Factory.Create<bool>(this, manual
                     ? new Action<bool>(ManualSelectAllSelected)
                     : new Action<bool>(AutoSelectAllSelected)));
                 cell.AddAttribute(2, "Color", MudBlazor.Color.Primary);
@@ -202,10 +200,10 @@ namespace valvoTra.Components
             {
                 cell.OpenComponent<MudCheckBox<bool>>(0);
                 cell.AddAttribute(1, "Color", MudBlazor.Color.Primary);
-                cell.AddAttribute(2, "Checked", context.Selected);
+                cell.AddAttribute(2, "Value", context.Selected);
                 // The selection is written straight onto the row model. Later counts and batch
                 // requests read this flag from the same instance.
-                cell.AddAttribute(3, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (bool value) => context.Selected = value));
+                cell.AddAttribute(3, "ValueChanged", EventCallback.Factory.Create<bool>(this, (bool value) => context.Selected = value));
                 cell.CloseComponent();
             });
             AddCell<MudTd>(builder, 1, "Endpoint", null, cell => cell.AddContent(0, context.Endpoint));
@@ -314,7 +312,7 @@ namespace valvoTra.Components
             // uses the row's own button.
             if (GetRequests(manual).Count(i => i.Selected && filter(i)) > 1)
             {
-                bool loading = LoadingAutoBatch;
+                bool loading = manual ? LoadingManualBatch : LoadingAutoBatch;
                 builder.OpenElement(4, "button");
                 builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs e) =>
                     manual ? RequestManualSelectedCertsAsync() : RequestAutoSelectedCertsAsync()));

@@ -1,5 +1,5 @@
 using BlazorApplicationInsights;
-using ezsshShared.Models;
+using velvevexShared.Models;
 using valvoTra.Models;
 using valvoTra.Services;
 using Microsoft.Identity.Client;
@@ -98,8 +98,8 @@ namespace valvoTra.Managers
             {
                 try
                 {
-                    // Get the JWT Token
-                    var base64 = AppToken.AccessToken.Split('.')[1];
+                    // Get the JWT Token payload, base64url as JWTs encode it
+                    var base64 = AppToken.AccessToken.Split('.')[1].Replace('-', '+').Replace('_', '/');
 
                     // Fix the padding on the string
                     var mod4 = base64.Length % 4;

@@ -208,10 +208,11 @@ namespace valvoTra.Pages
             {
                 if (request.ExpiryTime.HasValue)
                 {
-                    // Remaining time is shown as hh:mm. A TimeSpan of 26 hours shows as 02:00
-                    // because the day part is dropped. A request that has already expired gives a
-                    // negative span, and the custom format shows no minus sign.
-                    cell.AddContent(0, request.ExpiryTime.Value.Subtract(DateTime.UtcNow).ToString("hh\\:mm"));
+                    // Remaining time is shown as total hours and minutes, so 26 hours shows as
+                    // 26:00. A request that has already expired gives a negative span, and the
+                    // minutes format shows no minus sign.
+                    TimeSpan remaining = request.ExpiryTime.Value.Subtract(DateTime.UtcNow);
+                    cell.AddContent(0, $"{(int)remaining.TotalHours:00}:{remaining:mm}");
                 }
             });
             AddCell(builder, 6, "Sudo", "text-align:center;", cell =>

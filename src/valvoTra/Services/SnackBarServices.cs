@@ -1,5 +1,4 @@
 using MudBlazor;
-using velvevexShared.Extensions;
 using velvevexShared.Services;
 
 namespace valvoTra.Services
