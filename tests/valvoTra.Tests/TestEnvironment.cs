@@ -7,13 +7,14 @@ using Xunit;
 namespace valvoTra.Tests;
 
 /// <summary>
-/// Every test runs with HOME in a temporary folder, and with a recording x-terminal-emulator
-/// first on PATH that writes its arguments to TerminalLog.
+/// Every test runs with HOME in a temporary folder, and with recording x-terminal-emulator,
+/// ssh-agent and ssh-add first on PATH that write their arguments to TerminalLog and AgentLog.
 /// </summary>
 public static class TestEnvironment
 {
     public static string Home { get; private set; }
     public static string TerminalLog => Path.Combine(Home, "terminal.log");
+    public static string AgentLog => Path.Combine(Home, "agent.log");
 
     [ModuleInitializer]
     public static void Initialize()
@@ -21,8 +22,11 @@ public static class TestEnvironment
         Home = Directory.CreateTempSubdirectory("valvotra-home").FullName;
         Environment.SetEnvironmentVariable("HOME", Home);
         string bin = Directory.CreateDirectory(Path.Combine(Home, "bin")).FullName;
-        File.WriteAllText(Path.Combine(bin, "x-terminal-emulator"), $"#!/bin/sh\necho \"$@\" >> {Path.Combine(Home, "terminal.log")}\n");
-        File.SetUnixFileMode(Path.Combine(bin, "x-terminal-emulator"), (UnixFileMode)0b111_101_101);
+        foreach (string program in new[] { "x-terminal-emulator", "ssh-agent", "ssh-add" })
+        {
+            File.WriteAllText(Path.Combine(bin, program), $"#!/bin/sh\necho \"$@\" >> {Path.Combine(Home, program == "x-terminal-emulator" ? "terminal.log" : "agent.log")}\n");
+            File.SetUnixFileMode(Path.Combine(bin, program), (UnixFileMode)0b111_101_101);
+        }
         Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
     }
 
