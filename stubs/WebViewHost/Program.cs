@@ -4,6 +4,8 @@ using Microsoft.Extensions.FileProviders;
 using WebViewHost;
 
 WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+// Serves the framework's and MudBlazor's files from the build output in every environment.
+builder.WebHost.UseStaticWebAssets();
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddValvoTra(new Uri(builder.Configuration["Portal:Address"] ?? "http://127.0.0.1:5080"));
 
