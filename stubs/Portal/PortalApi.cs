@@ -68,7 +68,10 @@ public static class PortalApi
                     issued.CertExpirtyUTCTime = DateTime.UtcNow.AddHours(certRequest.CertLength);
                     (issued.Certificate, issued.SerialNumber) = state.Sign(certRequest.UserPublicKey, certRequest.LinuxPrincipal, issued.RequestId, issued.CertExpirtyUTCTime);
                 }
-                state.Requests.Add(new DBAccessRequestModel(issued, Claims(user, state), certRequest, false));
+                lock (state.Requests)
+                {
+                    state.Requests.Add(new DBAccessRequestModel(issued, Claims(user, state), certRequest, false));
+                }
             }
             return Json(new CertAccessResponseModel(issued, certRequest));
         });
@@ -97,7 +100,10 @@ public static class PortalApi
                 PolicyType = approved.PolicyType
             };
             (issued.Certificate, issued.SerialNumber) = state.Sign(certRequest.UserPublicKey, approved.LinuxPrincipal, issued.RequestId, issued.CertExpirtyUTCTime);
-            state.Requests.Add(new DBAccessRequestModel(approved, issued, Claims(user, state), certRequest));
+            lock (state.Requests)
+            {
+                state.Requests.Add(new DBAccessRequestModel(approved, issued, Claims(user, state), certRequest));
+            }
             return Json(new CertAccessResponseModel(issued, certRequest));
         });
 

@@ -49,6 +49,9 @@ public class PortalState
     }
 
     public PortalData Data { get; }
+    /// <summary>
+    /// Requests arrive in parallel (the client's batch connect): add under a lock on the list.
+    /// </summary>
     public List<DBAccessRequestModel> Requests { get; } = new();
 
     /// <summary>
