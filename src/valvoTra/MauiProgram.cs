@@ -1,6 +1,7 @@
 using valvoTra.Managers;
 using valvoTra.Services;
 using valvoTra.Platforms.Windows;
+using WindowExtensions = valvoTra.Platforms.Windows.WindowExtensions;
 using MudBlazor.Services;
 using valvoTra.Shared;
 using BlazorApplicationInsights;
