@@ -29,11 +29,11 @@ namespace valvoTra
                             // Opt out of default titlebar extension
                             window.ExtendsContentIntoTitleBar = false;
                             WindowExtensions.Hwnd = WinRT.Interop.WindowNative.GetWindowHandle(window);
-                            WindowExtensions.SetIcon("Platforms/Windows/trayicon.ico");
+                            WindowExtensions.SetIcon(Path.Combine(AppContext.BaseDirectory, "Platforms/Windows/trayicon.ico"));
                             IPlatformApplication.Current.Services.GetRequiredService<ITrayService>().Initialize();
                             window.AppWindow.Changed += (appWindow, args) =>
                             {
-                                if (appWindow.Presenter is Microsoft.UI.Windowing.OverlappedPresenter presenter
+                                if (!args.DidVisibilityChange && appWindow.Presenter is Microsoft.UI.Windowing.OverlappedPresenter presenter
                                     && presenter.State == Microsoft.UI.Windowing.OverlappedPresenterState.Minimized)
                                 {
                                     WindowExtensions.MinimizeToTray();
