@@ -85,7 +85,8 @@ public class ModelLibraryTests
         Assert.All(rows.PolicyACLs, a => Assert.Equal("/subscriptions/abc/resourceGroups/rg1", a.Scope));
         Assert.Equal(policy.ApprovalPolicies[0].PolicyId, rows.LinuxPrincipals[0].ParentPolicyId);
         Assert.Equal("/subscriptions/abc", new DBAzurePolicyModel(AzurePolicy("subscription", "/subscriptions/abc"), "t").ScopeParentGuid);
-        Assert.Throws<ArgumentOutOfRangeException>(() => new DBFullAzPolicyModel(AzurePolicy("Resource", "/subscriptions/abc/resourcegroups/rg1"), "t"));
+        Assert.Equal("/subscriptions/abc", new DBFullAzPolicyModel(AzurePolicy("Resource", "/subscriptions/abc/resourcegroups/rg1"), "t").DBAzurePolicy.ScopeParentGuid);
+        Assert.Equal("/providers/Microsoft.Management/managementGroups/mg1", new DBAzurePolicyModel(AzurePolicy("ManagementGroup", "/providers/Microsoft.Management/managementGroups/mg1"), "t").ScopeParentGuid);
     }
 
     [Fact]

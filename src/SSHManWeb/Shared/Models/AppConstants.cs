@@ -128,7 +128,7 @@ namespace SSHManWeb.Shared.Models
             RSA4K,
             RSA3K,
             RSA2K,
-            SSHECDSA521,
+            SSHECDSA521CERT,
             SSHECDSA384CERT,
             SSHECDSA256CERT
         };

@@ -15,7 +15,7 @@ namespace SSHManWeb.Shared.Models
         {
         }
         /// <summary>
-        /// The ScopeType comparison ignores case, while the ScopeGuid search below does not.
+        /// The ScopeType comparison and the ScopeGuid search below both ignore case.
         /// </summary>
         public DBAzurePolicyModel(AzurePolicyModel azurePolicy, string tenantID)
         {
@@ -31,11 +31,11 @@ namespace SSHManWeb.Shared.Models
             }
             else
             {
-                // For any other scope, the parent is the text before "/resourceGroups/", so
-                // "/subscriptions/abc/resourceGroups/rg1" gives "/subscriptions/abc". The search
-                // is case-sensitive. If the marker is missing, IndexOf returns -1 and Substring
-                // throws.
-                ScopeParentGuid = azurePolicy.ScopeGuid.Substring(0, azurePolicy.ScopeGuid.IndexOf("/resourceGroups/"));
+                // For any other scope, the parent is the text before "/resourceGroups/", in any
+                // case, so "/subscriptions/abc/resourceGroups/rg1" gives "/subscriptions/abc". A
+                // scope without that marker, such as a management group, is its own parent.
+                int resourceGroupIndex = azurePolicy.ScopeGuid.IndexOf("/resourceGroups/", StringComparison.OrdinalIgnoreCase);
+                ScopeParentGuid = resourceGroupIndex < 0 ? azurePolicy.ScopeGuid : azurePolicy.ScopeGuid.Substring(0, resourceGroupIndex);
             }
             ScopeType = azurePolicy.ScopeType;
             CAPublicKey = azurePolicy.CAPublicKey;
