@@ -106,13 +106,17 @@ public class ClientPagesTests
         await TestPortal.ResetAsync();
         var granted = Request("127.0.0.2", "deploy", "AutoApproved", 26);
         granted.EndpointsGrantedAccess = "127.0.0.2,127.0.0.5";
-        TestPortal.State.Requests.AddRange(new[] { granted, Request("127.0.0.3", "dba", null, null) });
+        var expiring = Request("127.0.0.6", "ops", "AutoApproved", 3 / 3600.0);
+        TestPortal.State.Requests.AddRange(new[] { granted, Request("127.0.0.3", "dba", null, null), expiring });
         await using var context = Context();
         var cut = Render<ActiveRequests>(context);
         cut.WaitForAssertion(() => Assert.Contains("Pending Approval", cut.Markup), Wait);
 
         Assert.All(new[] { "127.0.0.2", "127.0.0.5" }, e => Assert.Matches("(26:00|25:59).*Connect", Rows(cut, e).Single().TextContent));
         Assert.Contains("Pending Approval", Rows(cut, "127.0.0.3").Single().TextContent);
+        SpinWait.SpinUntil(() => DateTime.UtcNow > expiring.ExpiryTime);
+        cut.Find("input.mud-input-slot").Change("ops");
+        cut.WaitForAssertion(() => Assert.Contains("-00:00", Rows(cut, "127.0.0.6").Single().TextContent));
 
         await using var failing = Context(new Uri("http://127.0.0.1:1"));
         var failed = Render<ActiveRequests>(failing);

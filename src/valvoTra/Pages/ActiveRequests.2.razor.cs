@@ -209,10 +209,9 @@ namespace valvoTra.Pages
                 if (request.ExpiryTime.HasValue)
                 {
                     // Remaining time is shown as total hours and minutes, so 26 hours shows as
-                    // 26:00. A request that has already expired gives a negative span, and the
-                    // minutes format shows no minus sign.
+                    // 26:00. A request that has already expired shows a minus sign.
                     TimeSpan remaining = request.ExpiryTime.Value.Subtract(DateTime.UtcNow);
-                    cell.AddContent(0, $"{(int)remaining.TotalHours:00}:{remaining:mm}");
+                    cell.AddContent(0, $"{(remaining < TimeSpan.Zero ? "-" : "")}{(int)remaining.Duration().TotalHours:00}:{remaining:mm}");
                 }
             });
             AddCell(builder, 6, "Sudo", "text-align:center;", cell =>

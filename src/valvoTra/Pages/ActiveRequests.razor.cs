@@ -60,10 +60,10 @@ namespace valvoTra.Pages
                 var result = await _httpService.CallGetApiAsync("https://portal.example/api/CertRequest/GetActiveRequestsExtended", await _authManager.GetAppTokenAsync());
                 if (result.Success)
                 {
-                    // The list is rebuilt only on success, so a failed reload keeps the previous
-                    // rows.
+                    // The list is rebuilt only once the body is read, so a failed or unreadable
+                    // reload keeps the previous rows.
+                    var activeReqs = JsonSerializer.Deserialize<List<DBAccessRequestModel>>(result.Message) ?? throw new JsonException();
                     _activeRequests = new List<DBAccessRequestModel>();
-                    var activeReqs = JsonSerializer.Deserialize<List<DBAccessRequestModel>>(result.Message);
                     //comma seperated endpoints has to get split
                     foreach (var access in activeReqs)
                     {
