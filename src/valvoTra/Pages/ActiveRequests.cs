@@ -14,7 +14,7 @@ using System.Text.Json;
 namespace valvoTra.Pages
 {
     /// <summary>
-    /// Handles viewing active requests and creating new credentials credentials.
+    /// Handles viewing active requests and creating new credentials.
     /// </summary>
     [Route("/activereqs")]
     public class ActiveRequests : ActiveRequestsBase

@@ -34,7 +34,7 @@ namespace valvoTra.Pages
         /// The flag is not used. Redraws before fetching so the page reflects the new token while
         /// the list loads.
         /// </summary>
-        protected async Task GotTokenAsync(bool randy)
+        protected async Task GotTokenAsync(bool completed)
         {
             StateHasChanged();
             await GetActiveRequestsAsync();
@@ -87,11 +87,11 @@ namespace valvoTra.Pages
                     }
                     // Keeps the first entry for each endpoint, principal and request id, so an
                     // endpoint listed twice in one request shows once.
-                    _activeRequests = _activeRequests.GroupBy(test => new
+                    _activeRequests = _activeRequests.GroupBy(request => new
                     {
-                        test.EndpointsRequested,
-                        test.LinuxPrincipal,
-                        test.RequestId
+                        request.EndpointsRequested,
+                        request.LinuxPrincipal,
+                        request.RequestId
                     })
                  .Select(grp => grp.First())
                  .Distinct()
@@ -129,7 +129,7 @@ namespace valvoTra.Pages
         /// <summary>
         /// The flag is not used; the list is emptied on logout.
         /// </summary>
-        protected void LogoutSuccess(bool randy)
+        protected void LogoutSuccess(bool completed)
         {
             _activeRequests = new List<DBAccessRequestModel>();
             StateHasChanged();

@@ -31,7 +31,7 @@ namespace valvoTra.Pages
         protected List<AvailableEndpointModel> _manuallyApprvedRequests;
         protected bool LoadingRequests;
         List<ScopeInfoModel> _scopesOwned;
-        protected async Task GotTokenAsync(bool randy)
+        protected async Task GotTokenAsync(bool completed)
         {
             StateHasChanged();
             await GetAvailableEndpointsAsync();
@@ -111,7 +111,7 @@ namespace valvoTra.Pages
         /// <summary>
         /// The flag is not used; both lists are emptied on logout.
         /// </summary>
-        protected void LogoutSuccess(bool randy)
+        protected void LogoutSuccess(bool completed)
         {
             _autoApprvedRequests = new List<AvailableEndpointModel>();
             _manuallyApprvedRequests = new List<AvailableEndpointModel>();

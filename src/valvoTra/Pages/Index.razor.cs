@@ -38,7 +38,7 @@ namespace valvoTra.Pages
         /// The bool from the event callback is not used; any sign-in or account change just
         /// re-renders and reloads the requests.
         /// </summary>
-        protected async Task GotTokenAsync(bool randy)
+        protected async Task GotTokenAsync(bool completed)
         {
             StateHasChanged();
             await GetRecentRequestsAsync();
@@ -94,9 +94,9 @@ namespace valvoTra.Pages
 
                     // Keeps only the first request per Endpoint and LinuxPrincipal pair, in server
                     // order; three requests for the same host and principal show as one.
-                    _autoApprvedRequests = _autoApprvedRequests.GroupBy(test => new {test.Endpoint, test.LinuxPrincipal})
+                    _autoApprvedRequests = _autoApprvedRequests.GroupBy(endpoint => new {endpoint.Endpoint, endpoint.LinuxPrincipal})
                         .Select(grp => grp.First()).ToList();
-                    _manuallyApprvedRequests = _manuallyApprvedRequests.GroupBy(test => new { test.Endpoint, test.LinuxPrincipal })
+                    _manuallyApprvedRequests = _manuallyApprvedRequests.GroupBy(endpoint => new { endpoint.Endpoint, endpoint.LinuxPrincipal })
                         .Select(grp => grp.First()).ToList();
                 }
                 else
@@ -122,7 +122,7 @@ namespace valvoTra.Pages
         }
 
 
-        protected void LogoutSuccess(bool randy)
+        protected void LogoutSuccess(bool completed)
         {
             // Clears both lists on logout so the previous user's requests are no longer rendered.
             _autoApprvedRequests = new List<AvailableEndpointModel>();
