@@ -19,10 +19,10 @@ public class SSHManager
     private SettingsModel _settings;
     private readonly IApplicationInsights _appInsights;
 
-    public SSHManager(HTTPClientService hTTPClientService, IApplicationInsights appInsights,
+    public SSHManager(HTTPClientService httpClientService, IApplicationInsights appInsights,
         AADAuthenticationManager authManager)
     {
-        _httpClient = hTTPClientService;
+        _httpClient = httpClientService;
         _appInsights = appInsights;
         _authManager = authManager;
         _settings = FileService.GetSettings();
