@@ -14,7 +14,7 @@ public static class WindowExtensions
         }
         var imageHandle = LoadImage(IntPtr.Zero, iconFilename, ImageType.IMAGE_ICON, 16, 16, LoadImageFlags.LR_LOADFROMFILE);
         // wParam 0 selects the small icon, matching the 16x16 size loaded above.
-        SendMessage(Hwnd, WindowMessage.WM_SETICON, ((IntPtr)0), imageHandle);
+        SendMessage(Hwnd, WindowMessage.WM_SETICON, IntPtr.Zero, imageHandle);
     }
 
     public static void BringToFront()
