@@ -46,21 +46,21 @@ namespace SSHManWeb.Shared.Models
             // Duplicates in the new list are all reported. The comparison is quadratic in list
             // size.
             NewAutoApprovalAADRequirenments = newPolicy.AutoApprovalAADRequirenments.Where(p => oldPolicy.AutoApprovalAADRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
-            RemmoveAutoApprovalAADRequirenments = oldPolicy.AutoApprovalAADRequirenments.Where(p => newPolicy.AutoApprovalAADRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-            NewManualApprovalAADRequirenments = newPolicy.ManualApprovalAADRequirenments.Where(p => oldPolicy.ManualApprovalAADRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-            RemmoveManualApprovalAADRequirenments = oldPolicy.ManualApprovalAADRequirenments.Where(p => newPolicy.ManualApprovalAADRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-            NewAutoApprovalRBACRequirenments = newPolicy.AutoApprovalRBACRequirenments.Where(p => oldPolicy.AutoApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-            RemmoveAutoApprovalRBACRequirenments = oldPolicy.AutoApprovalRBACRequirenments.Where(p => newPolicy.AutoApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-            NewManualApprovalRBACRequirenments = newPolicy.ManualApprovalRBACRequirenments.Where(p => oldPolicy.ManualApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-            RemmoveManualApprovalRBACRequirenments = oldPolicy.ManualApprovalRBACRequirenments.Where(p => newPolicy.ManualApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-             NewApprovers = newPolicy.Approvers.Where(p => oldPolicy.Approvers.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
-            RemmoveApprovers = oldPolicy.Approvers.Where(p => newPolicy.Approvers.All(p2 => p2.ObjectId != p.ObjectId)).ToList(); ;
+            RemmoveAutoApprovalAADRequirenments = oldPolicy.AutoApprovalAADRequirenments.Where(p => newPolicy.AutoApprovalAADRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+            NewManualApprovalAADRequirenments = newPolicy.ManualApprovalAADRequirenments.Where(p => oldPolicy.ManualApprovalAADRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+            RemmoveManualApprovalAADRequirenments = oldPolicy.ManualApprovalAADRequirenments.Where(p => newPolicy.ManualApprovalAADRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+            NewAutoApprovalRBACRequirenments = newPolicy.AutoApprovalRBACRequirenments.Where(p => oldPolicy.AutoApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+            RemmoveAutoApprovalRBACRequirenments = oldPolicy.AutoApprovalRBACRequirenments.Where(p => newPolicy.AutoApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+            NewManualApprovalRBACRequirenments = newPolicy.ManualApprovalRBACRequirenments.Where(p => oldPolicy.ManualApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+            RemmoveManualApprovalRBACRequirenments = oldPolicy.ManualApprovalRBACRequirenments.Where(p => newPolicy.ManualApprovalRBACRequirenments.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+             NewApprovers = newPolicy.Approvers.Where(p => oldPolicy.Approvers.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
+            RemmoveApprovers = oldPolicy.Approvers.Where(p => newPolicy.Approvers.All(p2 => p2.ObjectId != p.ObjectId)).ToList();
             // Principals and extensions are matched with Equals rather than ObjectId, so what
             // counts as "the same" depends on the element type's equality.
-            NewValidPrincipals = newPolicy.ValidPrincipals.Where(p => oldPolicy.ValidPrincipals.All(p2 => !(p2.Equals(p)))).ToList(); ;
-            RemmoveValidPrincipals = oldPolicy.ValidPrincipals.Where(p => newPolicy.ValidPrincipals.All(p2 => !(p2.Equals(p)))).ToList(); ;
-            NewDefaultExtensions = newPolicy.DefaultExtensions.Where(p => oldPolicy.DefaultExtensions.All(p2 => !(p2.Equals(p)))).ToList(); ;
-            RemmoveDefaultExtensions = oldPolicy.DefaultExtensions.Where(p => newPolicy.DefaultExtensions.All(p2 => !(p2.Equals(p)))).ToList(); ;
+            NewValidPrincipals = newPolicy.ValidPrincipals.Where(p => oldPolicy.ValidPrincipals.All(p2 => !(p2.Equals(p)))).ToList();
+            RemmoveValidPrincipals = oldPolicy.ValidPrincipals.Where(p => newPolicy.ValidPrincipals.All(p2 => !(p2.Equals(p)))).ToList();
+            NewDefaultExtensions = newPolicy.DefaultExtensions.Where(p => oldPolicy.DefaultExtensions.All(p2 => !(p2.Equals(p)))).ToList();
+            RemmoveDefaultExtensions = oldPolicy.DefaultExtensions.Where(p => newPolicy.DefaultExtensions.All(p2 => !(p2.Equals(p)))).ToList();
             // IsDifferent may already be true from the name or max length check, so it is combined
             // with || instead of being overwritten.
             IsDifferent = IsDifferent || NewAutoApprovalAADRequirenments.Count > 0 || RemmoveAutoApprovalAADRequirenments.Count > 0 || NewManualApprovalAADRequirenments.Count > 0 || RemmoveManualApprovalAADRequirenments.Count > 0 || NewAutoApprovalRBACRequirenments.Count > 0 || RemmoveAutoApprovalRBACRequirenments.Count > 0

@@ -217,7 +217,7 @@ namespace SSHManWeb.Shared.Models
         /// </summary>
         public DBAdminChanges(string requester, string newValues, string oldValues) : this(requester, newValues)
         {
-            OldValues = oldValues; ;
+            OldValues = oldValues;
         }
         public string Requester { get; set; }
         public string OldValues { get; set; }
@@ -248,7 +248,7 @@ namespace SSHManWeb.Shared.Models
             EndpointsRequested = certRequest.Endpoint;
             // Endpoints must not be null here; granted endpoints ["h1","h2"] are stored as
             // "h1,h2".
-            EndpointsGrantedAccess = string.Join(',', certAccessResponse.Endpoints); ;
+            EndpointsGrantedAccess = string.Join(',', certAccessResponse.Endpoints);
             GrandparentPolicyID = certAccessResponse.GrandParentPolicyID;
             ParentPolicyID = certAccessResponse.ParentPolicyID;
             PolicyName = certAccessResponse.PolicyName;
@@ -292,7 +292,7 @@ namespace SSHManWeb.Shared.Models
             LinuxPrincipal = certRequest.LinuxPrincipal;
             Sudo = certAccessResponse.Sudo;
             EndpointsRequested = certRequest.Endpoint;
-            EndpointsGrantedAccess = string.Join(',', certAccessResponse.Endpoints); ;
+            EndpointsGrantedAccess = string.Join(',', certAccessResponse.Endpoints);
             GrandparentPolicyID = certAccessResponse.GrandParentPolicyID;
             ParentPolicyID = certAccessResponse.ParentPolicyID;
             PolicyName = certAccessResponse.PolicyName;
