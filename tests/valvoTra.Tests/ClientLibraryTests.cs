@@ -18,7 +18,7 @@ public class RecordingOutput : IOutputService
 }
 
 /// <summary>
-/// Key pairs, settings and key files, and commands of the client library (J7, J9, J13).
+/// Key pairs, settings and key files, and commands of the client library.
 /// </summary>
 public class ClientLibraryTests
 {

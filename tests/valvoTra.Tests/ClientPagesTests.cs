@@ -18,7 +18,7 @@ using Xunit;
 namespace valvoTra.Tests;
 
 /// <summary>
-/// The pages and components as the host joins them, against stubs/Portal (J2-J13).
+/// The pages and components as the host joins them, against stubs/Portal.
 /// </summary>
 public class ClientPagesTests
 {

@@ -8,8 +8,8 @@ using Xunit;
 namespace valvoTra.Tests;
 
 /// <summary>
-/// Sign-in, accounts, ARM scopes and portal calls through the services as the host joins them
-/// (J1, J2, J3, J5), against stubs/Portal.
+/// Sign-in, accounts, ARM scopes and portal calls through the services as the host joins them,
+/// against stubs/Portal.
 /// </summary>
 public class ClientServicesTests
 {

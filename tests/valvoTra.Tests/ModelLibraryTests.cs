@@ -4,7 +4,7 @@ using Xunit;
 namespace valvoTra.Tests;
 
 /// <summary>
-/// The model library's conversion constructors, as the portal server calls them (S1-S8).
+/// The model library's conversion constructors, as the portal server calls them.
 /// </summary>
 public class ModelLibraryTests
 {
